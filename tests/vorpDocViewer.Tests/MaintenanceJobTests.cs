@@ -30,7 +30,7 @@ namespace vorpDocViewer.Tests
 			m_dir = Directory.CreateTempSubdirectory().FullName;
 			m_dataDir = Path.Combine(m_dir, "data");
 			m_iniPath = m_dataDir + "\\Backup\\settingsbackups.ini";
-			m_dbPath = m_dataDir + "\\" + "Profiles.vpd";
+			m_dbPath = m_dataDir + "\\Profiles.vpd";
 		}
 
 		public void Dispose()
