@@ -133,6 +133,7 @@ namespace vorpConfig
 			// After the timeout the method returns while vorpControl may still be running; the
 			// exit code is not read.
 			testProc.WaitForExit( 30000 );    // Wait but timeout after 30 seconds
+			testProc.Dispose();
 		}
 
 

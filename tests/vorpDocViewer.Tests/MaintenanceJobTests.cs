@@ -45,15 +45,17 @@ namespace vorpDocViewer.Tests
 			File.WriteAllText(live, "changed");
 			File.WriteAllText(live + ".vorpxbak", "original");
 			string regFile = Path.Combine(m_dir, "game.reg");
-			string regText = "[HKEY_CURRENT_USER\\Software\\" + Guid.NewGuid() + "]";
+			string regText = "Windows Registry Editor Version 5.00\r\n[HKEY_CURRENT_USER\\Software\\" + Guid.NewGuid() + "]";
 			File.WriteAllText(regFile, regText);
 			string removedBackup = Path.Combine(m_dir, "removed.cfg.vorpxbak");
 			string backupWithoutLive = Path.Combine(m_dir, "other.cfg.vorpxbak");
 			File.WriteAllText(backupWithoutLive, "kept");
 			string otherExtension = Path.Combine(m_dir, "other.cfg.bak");
+			string malformedReg = Path.Combine(m_dir, "malformed.reg");
+			File.WriteAllText(malformedReg, "[HKEY_CURRENT_USER\\Software\\NoHeader]");
 			File.WriteAllLines(m_iniPath, new[] { "; game settings backups", "[Backups]",
 				GUID_A + "=" + live + ".vorpxbak|" + regFile + "|" + removedBackup,
-				GUID_B + "=" + backupWithoutLive + "|" + otherExtension });
+				GUID_B + "=" + backupWithoutLive + "|" + otherExtension + "|" + malformedReg });
 
 			GameSettingsBackupManager.RestoreAllSettingsSilent(m_dataDir, m_dbPath);
 
@@ -64,8 +66,9 @@ namespace vorpDocViewer.Tests
 			Assert.Contains(regText, File.ReadAllText("registry.reg"));
 			IniHandler ini = new IniHandler(m_iniPath);
 			Assert.Equal("", ini.ReadString("Backups", GUID_A, "missing"));
-			Assert.Equal(backupWithoutLive + "|" + otherExtension, ini.ReadString("Backups", GUID_B, "missing"));
+			Assert.Equal(backupWithoutLive + "|" + otherExtension + "|" + malformedReg, ini.ReadString("Backups", GUID_B, "missing"));
 			Assert.True(File.Exists(backupWithoutLive));
+			Assert.True(File.Exists(malformedReg));
 		}
 
 		[Fact]

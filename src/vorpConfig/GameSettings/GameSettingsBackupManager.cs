@@ -134,10 +134,10 @@ namespace vorpConfig.GameSettings
 					{
 						if ( File.Exists( path ) )
 						{
+							string realDest = path.Substring( 0, path.Length - BACKUP_SUFFIX.Length );
+							string realDestTmp = realDest + ".vorpxtmp";
 							try
 							{
-								string realDest = path.Substring( 0, path.Length - BACKUP_SUFFIX.Length );
-								string realDestTmp = realDest + ".vorpxtmp";
 								// A leftover temp file would make the move below throw, so it is
 								// removed first; a read-only attribute would make File.Delete
 								// throw.
@@ -179,6 +179,9 @@ namespace vorpConfig.GameSettings
 							catch ( Exception ex )
 							{
 								Logger.Error( "GameSettingsBackupManager: RestoreSetting exception: " + ex.Message );
+								// If the backup could not take its place, the live file is put back.
+								if ( !File.Exists( realDest ) && File.Exists( realDestTmp ) )
+									File.Move( realDestTmp, realDest );
 							}
 						}
 						else
@@ -202,15 +205,17 @@ namespace vorpConfig.GameSettings
 								// Quotes are removed so the path stays one quoted argument.
 								process.StartInfo.Arguments = "import \"" + path.Replace( "\"", "" ) + "\"";
 								process.Start();
-								// Only an exit within the wait deletes the .reg file and counts as
-								// success; on timeout the file stays and the path remains listed.
-								if ( process.WaitForExit( 1000000 /* 1000 sec */ ) )    // wait until regedit has finished
+								// Only an exit with code 0 within the wait deletes the .reg file and
+								// counts as success; on timeout or failure the file stays and the
+								// path remains listed.
+								if ( process.WaitForExit( 1000000 /* 1000 sec */ ) && process.ExitCode == 0 )    // wait until regedit has finished
 								{
 									if ( File.GetAttributes( path ) != FileAttributes.Normal )
 										File.SetAttributes( path, FileAttributes.Normal );
 									File.Delete( path );
 									restoreSuccessful = true;
 								}
+								process.Dispose();
 							}
 							catch ( Exception )
 							{
