@@ -125,15 +125,15 @@ namespace vorpConfig
 				return;
 			}
 
-			Process testProc = new Process();
-			testProc.StartInfo = new ProcessStartInfo();
-			testProc.StartInfo.FileName = c_vorpControlExe;
-			testProc.StartInfo.Arguments = arguments;
-			testProc.Start();
+			Process process = new Process();
+			process.StartInfo = new ProcessStartInfo();
+			process.StartInfo.FileName = c_vorpControlExe;
+			process.StartInfo.Arguments = arguments;
+			process.Start();
 			// After the timeout the method returns while vorpControl may still be running; the
 			// exit code is not read.
-			testProc.WaitForExit( 30000 );    // Wait but timeout after 30 seconds
-			testProc.Dispose();
+			process.WaitForExit( 30000 );    // Wait but timeout after 30 seconds
+			process.Dispose();
 		}
 
 
