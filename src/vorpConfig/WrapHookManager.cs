@@ -155,11 +155,11 @@ namespace vorpConfig
 				bool sectionFound = false;
 				string sectionHead = "[" + INI_SECTION + "]";
 
-				foreach ( string lInit in lines )
+				foreach ( string rawLine in lines )
 				{
 					try
 					{
-						string l = lInit.Trim();
+						string l = rawLine.Trim();
 						if ( !sectionFound && !l.StartsWith( sectionHead ) )
 							continue;   // skip lines before the section head
 						if ( !sectionFound )
@@ -200,7 +200,7 @@ namespace vorpConfig
 					}
 					catch
 					{
-						Logger.Error( "WrapHookManager: getGameNameListFromRestoreIni: Exception: " + lInit );
+						Logger.Error( "WrapHookManager: getGameNameListFromRestoreIni: Exception: " + rawLine );
 						continue;
 					}
 				}

@@ -276,17 +276,17 @@ namespace vorpConfig.GameSettings
 			{
 				string[] lines = File.ReadAllLines( m_iniPath );
 
-				foreach ( string l in lines )
+				foreach ( string rawLine in lines )
 				{
 					try
 					{
-                        string p = l.Trim();
-						if ( p.StartsWith( ";" ) || p.StartsWith( "//" ) )
+                        string l = rawLine.Trim();
+						if ( l.StartsWith( ";" ) || l.StartsWith( "//" ) )
 							continue;   // skip comment lines
 
-						if ( p.Contains( "=" ) )
+						if ( l.Contains( "=" ) )
 						{
-							string[] words = p.Split( new char[] { '=' } );
+							string[] words = l.Split( new char[] { '=' } );
 							if ( words.Length > 1 && isGuid( words[0] ) && words[1].Trim().Length > 0 )
 							{
 								GameRestoreInfo gri = new GameRestoreInfo();
@@ -313,7 +313,7 @@ namespace vorpConfig.GameSettings
 					}
 					catch ( Exception )
 					{
-						Logger.Error( "GameSettingsBackupManager: getGameNameListFromRestoreIni: Exception: " + l );
+						Logger.Error( "GameSettingsBackupManager: getGameNameListFromRestoreIni: Exception: " + rawLine );
 						continue;
 					}
 				}
